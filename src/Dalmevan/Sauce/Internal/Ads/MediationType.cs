@@ -1,0 +1,11 @@
+/*
+ * Lists the ad mediation choices available: none or Mopub.
+ */
+namespace Dalmevan.Sauce.Internal.Ads
+{
+    public enum MediationType
+    {
+        None,
+        Mopub,
+    }
+}
