@@ -300,7 +300,7 @@ public class DevPanel : MonoBehaviour {
         settings.Add(currentTheme.PrimaryColor.ColorToHex());
         settings.Add(currentTheme.SecondaryColor.ColorToHex());
 
-        for (int i = 0; i < currentTheme.CardColors.Length; i++) {
+        for (int i = 0; i < currentTheme.CardColors.Count; i++) {
             settings.Add(currentTheme.CardColors[i].ColorToHex());
             Debug.Log("Saving color " + currentTheme.CardColors[i].ColorToHex());
         }

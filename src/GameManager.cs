@@ -664,7 +664,7 @@ public class GameManager : MonoBehaviour {
                         if (tempCard != null && tempCard.column != -1)
                         {
                             Advance();
-                            targetScript.CheckMergeCard(tempCard);
+                            targetScript.CheckMergeCard(tempCard, true);
 
                             int mergePoints = GetMergePoints(targetScript, hits[0].GetComponent<Card>());
 

@@ -130,7 +130,8 @@ public class InAppPurchase : MonoBehaviour, IPurchaseDelegate
     {
         Debug.Log("Purchase Failed ");
 
-        m_radialTimer.ReactivateTimer();
+        if (m_radialTimer != null)
+            m_radialTimer.ReactivateTimer();
     }
 
     #region DalmevanSauce Purchase Methods

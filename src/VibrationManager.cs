@@ -118,9 +118,9 @@ public class VibrationManager : MonoBehaviour
 
     public void Vibrate(HapticTypes vibrateType)
     {
-        // A table slot left as None plays nothing, which lets an event have no haptic at one
+        // A table slot left as Off plays nothing, which lets an event have no haptic at one
         // strength.
-        if (vibrateType == HapticTypes.None || vibrationSetting == VibrationSetting.off)
+        if (vibrateType == HapticTypes.Off || vibrationSetting == VibrationSetting.off)
         {
             return;
         }
