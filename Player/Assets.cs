@@ -51,7 +51,7 @@ static class Assets
         MultiplierPrefab = Engine.Prefab("Multiplier", go =>
         {
             go.AddComponent<Multiplier>();
-            Build.Child<TextMesh>(go.transform, "Score");
+            Build.Child<TextMesh>(go.transform, "ChainMultiplier");
             Loader.Fill(go);
         });
         DiamondPrefab = Engine.Prefab("Diamond", go =>
@@ -85,7 +85,7 @@ static class Assets
             go.AddComponent<DalmevanGDPRCanvas>();
             MailScreen(go.transform, "Access", 0);
             MailScreen(go.transform, "Delete", 1);
-            Build.Child<Button>(go.transform, "Close").onClick.AddListener(DalmevanGDPRCanvas.Close);
+            Build.Child<Button>(go.transform, "GDPRClose").onClick.AddListener(DalmevanGDPRCanvas.Close);
         });
         ScoreChallenge = MakeChallenge("challenge-score", "Double Up", Challenge.ChallengeType.score, 200, 0, 12,
             "Score 200 points with 12 cards.", new List<int> { 1, 1, 2, 3, 4, 5, 6 });

@@ -292,7 +292,7 @@ public sealed class Host
             foreach (var c in s.GetComponentsInChildren<Component>())
             {
                 string text = TextOf(c);
-                if (c is Image image && image != s.image && image.enabled && image.sprite != null)
+                if (c is Image image && image.enabled && image.sprite != null)
                 {
                     details.Add(image.sprite.name);
                 }
@@ -305,7 +305,7 @@ public sealed class Host
             {
                 details.Insert(0, toggle.isOn ? "on" : "off");
             }
-            screen.AppendLine("  " + s.name + (details.Count > 0 ? " [" + string.Join(", ", details) + "]" : string.Empty) + (s.interactable ? string.Empty : " (not interactable)"));
+            screen.AppendLine("  " + s.name.Replace("(Clone)", string.Empty) + (details.Count > 0 ? " [" + string.Join(", ", details) + "]" : string.Empty) + (s.interactable ? string.Empty : " (not interactable)"));
         }
         return screen.ToString();
     }

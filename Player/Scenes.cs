@@ -79,11 +79,11 @@ static class Scenes
             p.GridLayoutGroup = p.Content.gameObject.AddComponent<GridLayoutGroup>();
             p.ItemPrefab = Assets.ChallengeItemPrefab;
         });
-        Build.Button(panel.transform, "Close", () => close(panel));
+        Build.Button(panel.transform, "ChallengesClose", () => close(panel));
         var info = Build.Add<ChallengeInfoPanel>(Build.Go("ChallengeInfoPanel", parent, false));
         info.challengeText = Build.Text(info.transform, "ChallengeText");
         Build.Button(info.transform, "StartChallenge", info.StartChallenge);
-        Build.Button(info.transform, "Close", () => info.gameObject.SetActive(false));
+        Build.Button(info.transform, "InfoClose", () => info.gameObject.SetActive(false));
         return panel;
     }
 
@@ -250,16 +250,16 @@ static class Scenes
 
         var howToPlay = Rect("HowToPlay", canvas, false);
         Build.Text(howToPlay, "HowToPlayText", "Drag the card onto a column. Equal cards merge; 2048 clears the column.");
-        Build.Button(howToPlay, "Close", () => gui.DisplayTutorial(false));
+        Build.Button(howToPlay, "HowToPlayClose", () => gui.DisplayTutorial(false));
 
         var noAdsDisclaimer = Rect("NoAdsDisclaimer", canvas, false);
         Build.Button(noAdsDisclaimer, "BuyNoAds", () => gui.PurchaseNoAd());
         Build.Button(noAdsDisclaimer, "Restore", () => gui.RestorePurchase());
-        Build.Button(noAdsDisclaimer, "Close", () => gui.HideNoAdsDisclaimer());
+        Build.Button(noAdsDisclaimer, "NoAdsClose", () => gui.HideNoAdsDisclaimer());
         var vipDisclaimer = Rect("VIPDisclaimer", canvas, false);
         Build.Button(vipDisclaimer, "BuyVIP", () => gui.PurchaseNoAdAll());
         Build.Button(vipDisclaimer, "Restore", () => gui.RestorePurchase());
-        Build.Button(vipDisclaimer, "Close", () => gui.HideNoAdsAllDisclaimer());
+        Build.Button(vipDisclaimer, "VIPClose", () => gui.HideNoAdsAllDisclaimer());
 
         // Second chances: the offer with its countdown, and two panels that nothing opens.
         var secondChance = Rect("SecondChance", canvas, false);
@@ -288,17 +288,17 @@ static class Scenes
             p.GridLayoutGroup = p.Content.gameObject.AddComponent<GridLayoutGroup>();
             p.ItemPrefab = Assets.ThemeItemPrefab;
         });
-        Build.Button(themesContainer, "Close", () => gui.CloseThemeUI());
+        Build.Button(themesContainer, "ThemesClose", () => gui.CloseThemeUI());
         var locked = Build.Add<ThemeLockedPanel>(Build.Go("ThemeLockedPanel", canvas), p =>
         {
             p.RequirementLocalize = Build.Text(p.transform, "Requirement").gameObject.AddComponent<Localize>();
             p.RequirementLocalize.LocalizeEvent.AddListener(p.OnModifyLocalization);
         });
-        Build.Button(locked.transform, "Close", () => locked.gameObject.SetActive(false));
+        Build.Button(locked.transform, "LockedClose", () => locked.gameObject.SetActive(false));
         var buyPanel = Build.Add<ThemeBuyPanel>(Build.Go("ThemeBuyPanel", canvas, false));
         var buyThemeDiamonds = Build.Child<TextMeshProUGUI>(buyPanel.transform, "BuyThemeDiamonds");
         Build.Button(buyPanel.transform, "BuyTheme", () => themeSelector.PurchaseTheme());
-        Build.Button(buyPanel.transform, "Close", buyPanel.Hide);
+        Build.Button(buyPanel.transform, "BuyThemeClose", buyPanel.Hide);
 
         var shopContainer = Rect("ShopContainer", canvas, false);
         var shopCurrency = Build.Go("ShopCurrency", shopContainer);
@@ -310,7 +310,7 @@ static class Scenes
         Build.Button(shopContainer, "Buy1000", () => currency.PurchaseTwenty48Credits1000());
         Build.Button(shopContainer, "Buy2000", () => currency.PurchaseTwenty48Credits2000());
         Build.Button(shopContainer, "Buy5000", () => currency.PurchaseTwenty48Credits5000());
-        Build.Button(shopContainer, "Close", () => gui.CloseShopUI());
+        Build.Button(shopContainer, "ShopClose", () => gui.CloseShopUI());
 
         var challengesContainer = Rect("ChallengesContainer", canvas, false);
         var challengesPanel = ChallengesUI(challengesContainer, panel => gui.DisplayChallengesUI(false));
@@ -325,7 +325,7 @@ static class Scenes
             p.BodyText = Build.Text(p.transform, "LevelUpBody");
             p.BodyText.gameObject.AddComponent<Localize>();
         });
-        Build.Button(levelUp.transform, "Close", levelUp.Hide);
+        Build.Button(levelUp.transform, "LevelUpClose", levelUp.Hide);
         var unlock = Build.Add<ThemeUnlockPanel>(Build.Go("ThemeUnlockPanel", popups, false), p =>
         {
             p.gameObject.AddComponent<Animator>().runtimeAnimatorController = Assets.PanelClips;
@@ -335,7 +335,7 @@ static class Scenes
             p.applyThemeBtn = Build.Button(p.transform, "Apply", p.ApplyTheme);
             Build.Child<Image>(p.applyThemeBtn.transform, "ApplyIcon");
         });
-        Build.Button(unlock.transform, "Close", unlock.Hide);
+        Build.Button(unlock.transform, "ThemeUnlockClose", unlock.Hide);
         Build.Add<PowerUpPanel>(Build.Go("PowerUpPanel", popups), p =>
         {
             p.Container = Rect("PowerUpContainer", p.transform, false);
@@ -346,7 +346,7 @@ static class Scenes
             p.UndoSprite = Build.Sprite("undo");
             p.WildSprite = Build.Sprite("wild");
             p.BombSprite = Build.Sprite("bomb");
-            Build.Button(p.Container, "Close", p.Hide);
+            Build.Button(p.Container, "PowerUpClose", p.Hide);
         });
         var tutorial = Build.Add<InteractiveTutorialPanel>(Build.Go("TutorialPopup", popups, false), p => p.Type = PopupType.InteractiveTutorial);
         Build.Add<TutorialManager>(Root("TutorialManager"), t =>
@@ -354,7 +354,7 @@ static class Scenes
             t.backgroundImage = Build.Child<Image>(tutorial.transform, "TutorialBackground");
             t.border = Build.Child<Image>(tutorial.transform, "TutorialBorder");
             t.tutorialText = Build.Text(tutorial.transform, "TutorialText");
-            t.closeButtonBG = Build.Button(tutorial.transform, "Close", tutorial.Hide).image;
+            t.closeButtonBG = Build.Button(tutorial.transform, "TutorialClose", tutorial.Hide).image;
         });
         Build.Add<ChallengesPopupPanel>(Build.Go("ChallengePopup", popups, false), p =>
         {
@@ -421,6 +421,7 @@ static class Scenes
         levelSystem.BombyPercentage = 25;
         levelSystem.DiamondPercentage = 20;
         levelSystem.EnableBombCard = true;
+        levelSystem.CurrentLevel = 1;
 
         currency = Build.Add<CurrencyManager>(Root("CurrencyManager"), c =>
         {
@@ -565,6 +566,6 @@ static class Scenes
         Build.Button(t, "AddLog", panel.AddDebugLog);
         Build.Button(t, "WipeData", () => gm().WipeData());
         Build.Button(t, "ResetPurchases", () => Global.instance.IAP.DeletePrefs());
-        Build.Button(t, "Close", () => gui().DisplayDevPanel(false));
+        Build.Button(t, "DevClose", () => gui().DisplayDevPanel(false));
     }
 }

@@ -45,7 +45,10 @@ public class InAppPurchase : MonoBehaviour, IPurchaseDelegate
 
     private void Awake()
     {
-        DalmevanSauce.RegisterPurchaseDelegate(this);
+        // The copy that a reloaded main menu brings is destroyed by Global; only the kept one
+        // takes the store's answers.
+        if (Global.instance.IAP == this)
+            DalmevanSauce.RegisterPurchaseDelegate(this);
 
     }
 
