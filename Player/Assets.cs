@@ -11,7 +11,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Assets
+public static class Assets
 {
     public static GameObject CardPrefab, CardBackPrefab, ExplosionPrefab, MultiplierPrefab, DiamondPrefab;
     public static GameObject ThemeItemPrefab, ChallengeItemPrefab, GdprCanvasPrefab;

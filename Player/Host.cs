@@ -184,7 +184,8 @@ public sealed class Host
         return cards != null && cards.Count > 0 ? cards[0] : null;
     }
 
-    void Drag(string target)
+    /// <summary>Drags the deck's playable card onto a column, the discard pile or away (no settling frames).</summary>
+    public void Drag(string target)
     {
         var gm = GameManager.instance;
         Card card = gm == null ? null : PlayableCard();

@@ -387,7 +387,7 @@ static class Scenes
         var discard = Root("Discard");
         discard.tag = "Discard";
         discard.layer = 8;
-        discard.transform.position = new Vector3(-3.3f, -4.5f, 0);
+        discard.transform.position = new Vector3(-3.3f, -7.5f, 0);
         Build.Add<BoxCollider2D>(discard, b => b.size = new Vector2(1.6f, 2.2f));
         Build.Add<DiscardButton>(discard, d =>
         {
@@ -404,7 +404,7 @@ static class Scenes
             d.cardDropGlow.enabled = false;
         });
         var refresh = Root("CardRefresh");
-        refresh.transform.position = new Vector3(3.3f, -4.5f, 0);
+        refresh.transform.position = new Vector3(3.3f, -7.5f, 0);
         var refreshBox = Build.Add<BoxCollider2D>(refresh, b => b.size = new Vector2(1.6f, 2.2f));
         Build.Add<CardRefresh>(refresh, r => r.boxCollider = refreshBox);
         var multiplier = Root("MultiplierSlot").AddComponent<CardMultiplierAlt>();

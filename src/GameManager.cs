@@ -1013,7 +1013,7 @@ public class GameManager : MonoBehaviour {
 
         for (int i = 0; i < sortCards.Count; i++)
         {
-            if (placedCard.order == sortCards[i].order)
+            if (placedCard == sortCards[i])
                 continue;
 
             if (sortCards[i].value == currentCardValue || sortCards[i].Type ==  CardType.Wild ||  (placedCard.Type == CardType.Wild && sortCards[i].value > 0))

@@ -197,7 +197,7 @@ namespace UnityEngine
     {
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
-            color = new Color(0, 0, 0, 1);
+            color = new Color();
             if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
             {
                 return false;
