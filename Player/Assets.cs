@@ -183,6 +183,7 @@ public static class Assets
             classic.CardColors.Add(Hex(hex));
         }
         classic.cardFontColor.Add(Hex("F9F6F2"));
+        classic.CardBorderColor[0] = Hex("BBADA0");
         classic.font = (Font)Build.Asset(typeof(Font), "Card font");
         classic.tmpFont = (TMP_FontAsset)Build.Asset(typeof(TMP_FontAsset), "UI font");
         classic.CardBorderSprite = Build.Sprite("card border");

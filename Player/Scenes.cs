@@ -411,7 +411,7 @@ static class Scenes
         multiplier.transform.position = new Vector3(0, 5.5f, 0);
         var levelSystem = Root("LevelSystem").AddComponent<LevelSystem>();
         levelSystem.Levels = Enumerable.Range(1, 20).Select(i => new LevelData { Level = i, XP = 40 * i * (i + 1) }).ToList();
-        levelSystem.LevelColors = Enumerable.Range(0, 11).Select(i => Color.white).ToList();
+        levelSystem.LevelColors = Resources.Load<ThemeSettings>("ThemeSettings").GetDefaultTheme().CardColors.ToList();
         levelSystem.UndoSpawnInPoints = 40;
         levelSystem.WildSpawnInPoints = 60;
         levelSystem.BombySpawnInPoints = 80;

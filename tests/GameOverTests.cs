@@ -9,11 +9,9 @@ using Xunit;
 
 public class GameOverTests
 {
-    const string AlmostFull = "2 4 2 4 2 4 2 4 2";
-
     static Game Ended(int level = 2)
     {
-        var game = new Game().Board("8 32", level, Game.Full, Game.Full, Game.Full, AlmostFull).Start();
+        var game = new Game().Board("8 32", level, Game.Full, Game.Full, Game.Full, Game.AlmostFull).Start();
         game.Run("click Play", "drag 3");
         return game;
     }
@@ -45,7 +43,7 @@ public class GameOverTests
     {
         using var game = new Game();
         PlayerPrefs.SetInt("reviveUses", 2);
-        game.Board("8 32", 2, Game.Full, Game.Full, Game.Full, AlmostFull).Start();
+        game.Board("8 32", 2, Game.Full, Game.Full, Game.Full, Game.AlmostFull).Start();
         game.Run("click Play", "drag 3");
         Assert.Equal("2", game.Shown("Revives"));
         Assert.False(game.HasButton("BuyRevives"));
@@ -89,12 +87,12 @@ public class GameOverTests
     [Fact]
     public void AFullBoardWithAMergeLeftOrAWildNextCardGoesOn()
     {
-        using (var game = new Game().Board("8 4", 2, Game.Full, Game.Full, Game.Full, AlmostFull).Start())
+        using (var game = new Game().Board("8 4", 2, Game.Full, Game.Full, Game.Full, Game.AlmostFull).Start())
         {
             game.Run("click Play", "drag 3");
             Assert.False(GameManager.instance.endGame);
         }
-        using (var game = new Game().Board("8 2W", 2, Game.Full, Game.Full, Game.Full, AlmostFull).Start())
+        using (var game = new Game().Board("8 2W", 2, Game.Full, Game.Full, Game.Full, Game.AlmostFull).Start())
         {
             game.Run("click Play", "drag 3");
             Assert.False(GameManager.instance.endGame);

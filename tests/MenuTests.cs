@@ -83,12 +83,11 @@ public class MenuTests
     }
 
     [Fact]
-    public void TheLeaderboardShowsTheBestScoreReported()
+    public void TheLeaderboardShowsTheScoreReportedAtTheEndOfAGame()
     {
-        using var game = Playing();
-        Social.ReportScore(300, "board.highscore", ok => { });
-        Social.ReportScore(200, "board.highscore", ok => { });
-        Assert.Contains("Leaderboard board.highscore: LocalPlayer 300", game.Run("click Pause", "click Leaderboard"));
+        using var game = new Game().Board("8 32", 2, new[] { Game.Full, Game.Full, Game.Full, Game.AlmostFull }, s => s.score = 300).Start();
+        game.Run("click Play", "drag 3", "click Decline", "wait 6", "click Pause", "click Pause");
+        Assert.Contains("Leaderboard board.highscore: LocalPlayer 300", game.Run("click Leaderboard"));
     }
 
     [Fact]

@@ -107,6 +107,7 @@ public sealed class Game : IDisposable
 
     /// <summary>Ten cards in a column that merge with nothing: 2 4 2 4 ... 2 4.</summary>
     public const string Full = "2 4 2 4 2 4 2 4 2 4";
+    public const string AlmostFull = "2 4 2 4 2 4 2 4 2";
 
     static (string, string) Encode(string faces)
     {
