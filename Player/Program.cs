@@ -35,7 +35,14 @@ static class Program
                 continue;
             }
             Console.WriteLine("> " + line);
-            host.Run(line);
+            try
+            {
+                host.Run(line);
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException)
+            {
+                Console.WriteLine("bad command: " + e.Message);
+            }
         }
         return 0;
     }
