@@ -85,7 +85,7 @@ public sealed class Host
     /// <summary>Runs one typed command.</summary>
     public void Run(string line)
     {
-        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
         string arg = words.Length > 1 ? words[1] : null;
         switch (words[0])
         {
@@ -102,7 +102,7 @@ public sealed class Host
                 Tap(arg);
                 break;
             case "type":
-                Type(arg, words.Length > 2 ? line.Substring(line.IndexOf(arg, line.IndexOf(' ')) + arg.Length).Trim() : string.Empty);
+                Type(arg, words.Length > 2 ? words[2].Trim() : string.Empty);
                 break;
             case "key":
                 Frames(1, null, new[] { (KeyCode)Enum.Parse(typeof(KeyCode), arg, true) });
@@ -177,18 +177,18 @@ public sealed class Host
         field.text = text;
     }
 
-    static Card PlayableCard()
+    /// <summary>The deck's cards, playable first.</summary>
+    static List<Card> DeckCards()
     {
         var deck = Object.FindObjectOfType<Deck>();
-        var cards = deck == null ? null : (List<Card>)typeof(Deck).GetField("cards", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(deck);
-        return cards != null && cards.Count > 0 ? cards[0] : null;
+        return deck == null ? new List<Card>() : (List<Card>)typeof(Deck).GetField("cards", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(deck);
     }
 
     /// <summary>Drags the deck's playable card onto a column, the discard pile or away (no settling frames).</summary>
     public void Drag(string target)
     {
         var gm = GameManager.instance;
-        Card card = gm == null ? null : PlayableCard();
+        Card card = gm == null ? null : DeckCards().FirstOrDefault();
         if (card == null)
         {
             output.WriteLine("no card to drag");
@@ -262,7 +262,8 @@ public sealed class Host
         foreach (var c in Object.FindObjectsOfType<Component>())
         {
             string text = TextOf(c);
-            if (!string.IsNullOrWhiteSpace(text) && (!(c is TextMesh) || c.GetComponentInParentCard() == null))
+            // A card's own face is shown on the board.
+            if (!string.IsNullOrWhiteSpace(text) && (!(c is TextMesh) || c.transform.parent == null || c.transform.parent.GetComponent<Card>() == null))
             {
                 screen.AppendLine("  " + c.name + ": " + text);
             }
@@ -276,8 +277,7 @@ public sealed class Host
                 var column = Column(i);
                 screen.AppendLine("  column " + i + ": " + (column.Count == 0 ? "-" : string.Join(" ", column.Select(Face))));
             }
-            var deck = Object.FindObjectOfType<Deck>();
-            var cards = (List<Card>)typeof(Deck).GetField("cards", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(deck);
+            var cards = DeckCards();
             screen.AppendLine("  deck: playable " + (cards.Count > 0 ? Face(cards[0]) : "-") + ", next " + (cards.Count > 1 ? Face(cards[1]) : "-"));
             var discard = Object.FindObjectOfType<DiscardButton>();
             if (discard != null)
@@ -320,22 +320,5 @@ public sealed class Host
             case TextMesh t: return t.text;
             default: return null;
         }
-    }
-}
-
-static class ComponentExtensions
-{
-    /// <summary>The card this component belongs to, if any (a card's own face text is shown on the board).</summary>
-    public static Card GetComponentInParentCard(this Component c)
-    {
-        for (Transform t = c.transform; t != null; t = t.parent)
-        {
-            var card = t.GetComponent<Card>();
-            if (card != null)
-            {
-                return card;
-            }
-        }
-        return null;
     }
 }
