@@ -124,16 +124,10 @@ namespace UnityEngine
         }
 
         public MainModule main { get { return new MainModule(this); } }
-        public bool isPlaying { get; private set; }
 
+        /// <summary>Nothing is drawn, so there is nothing to emit.</summary>
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 
@@ -185,10 +179,6 @@ namespace UnityEngine
         [NonSerialized] float length;
         [NonSerialized] string endEvent;
         [NonSerialized] bool running;
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-
-        /// <summary>The state or trigger last started (a stand-in addition, for the host).</summary>
-        public string CurrentState { get { return state; } }
 
         public void Play(string stateName)
         {
@@ -203,18 +193,13 @@ namespace UnityEngine
             Begin(name);
         }
 
+        /// <summary>A bool turned on starts the clip of that name, as its transition would.</summary>
         public void SetBool(string name, bool value)
         {
-            bools[name] = value;
             if (value)
             {
                 Begin(name);
             }
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool value) && value;
         }
 
         bool Begin(string name)
@@ -277,12 +262,6 @@ namespace UnityEngine
         public bool useLayerMask;
         public LayerMask layerMask;
         public bool useTriggers;
-
-        public void SetLayerMask(LayerMask mask)
-        {
-            layerMask = mask;
-            useLayerMask = true;
-        }
     }
 
     public class Collision2D

@@ -82,11 +82,6 @@ namespace UnityEngine
         /// <summary>Settable: a stand-in addition for the host.</summary>
         public static Vector3 mousePosition { get; set; }
 
-        public static Touch GetTouch(int index)
-        {
-            return frameTouches[index];
-        }
-
         public static bool GetKeyDown(KeyCode key)
         {
             return Array.IndexOf(frameKeys, key) >= 0;
@@ -213,7 +208,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Set(key, new JsonObject { ["int"] = value }); }
-        public static void SetFloat(string key, float value) { Set(key, new JsonObject { ["float"] = value }); }
         public static void SetString(string key, string value) { Set(key, new JsonObject { ["string"] = value }); }
 
         static JsonNode Get(string key, string kind)
@@ -227,12 +221,6 @@ namespace UnityEngine
             return node == null ? defaultValue : node.GetValue<int>();
         }
 
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            var node = Get(key, "float");
-            return node == null ? defaultValue : node.GetValue<float>();
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             var node = Get(key, "string");
@@ -242,12 +230,6 @@ namespace UnityEngine
         public static bool HasKey(string key)
         {
             return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
         }
 
         public static void DeleteAll()
@@ -366,11 +348,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return assets.TryGetValue(path, out var asset) ? asset as T : null;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load<Object>(path);
         }
 
         internal static void Reset()

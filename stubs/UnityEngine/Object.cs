@@ -339,11 +339,6 @@ namespace UnityEngine
             Engine.coroutines.Remove(routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            Engine.coroutines.RemoveAll(c => c.owner == this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Engine.invokes.Add(new Engine.InvokeEntry(this, methodName, Time.time + time, -1));
@@ -352,11 +347,6 @@ namespace UnityEngine
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.invokes.Add(new Engine.InvokeEntry(this, methodName, Time.time + time, repeatRate));
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.invokes.RemoveAll(i => i.owner == this);
         }
     }
 

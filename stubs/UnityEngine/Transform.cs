@@ -4,12 +4,11 @@
  * (parent rotation and scale are not applied). Every GameObject here carries a RectTransform.
  */
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform parentTransform;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
@@ -59,15 +58,6 @@ namespace UnityEngine
             Engine.Refresh(gameObject);
         }
 
-        public void SetAsFirstSibling()
-        {
-            if (parentTransform != null)
-            {
-                parentTransform.children.Remove(this);
-                parentTransform.children.Insert(0, this);
-            }
-        }
-
         public Vector3 localPosition
         {
             get { return localPos; }
@@ -78,12 +68,6 @@ namespace UnityEngine
         {
             get { return parentTransform == null ? localPos : parentTransform.position + localPos; }
             set { localPos = parentTransform == null ? value : value - parentTransform.position; }
-        }
-
-        public Quaternion localRotation
-        {
-            get { return localRot; }
-            set { localRot = value; }
         }
 
         public Quaternion rotation
@@ -102,23 +86,6 @@ namespace UnityEngine
         {
             get { return scale; }
             set { scale = value; }
-        }
-
-        public Transform Find(string childName)
-        {
-            foreach (var child in children)
-            {
-                if (child.name == childName)
-                {
-                    return child;
-                }
-            }
-            return null;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return new List<Transform>(children).GetEnumerator();
         }
     }
 
