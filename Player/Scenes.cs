@@ -69,8 +69,9 @@ static class Scenes
         return icon;
     }
 
-    /// <summary>The challenges list and the challenge info panel, in either scene.</summary>
-    static ChallengesPanel ChallengesUI(Transform parent, Action<ChallengesPanel> close)
+    /// <summary>The challenges list and the challenge info panel, in either scene; the info panel
+    /// sits in the parent (the game scene's container) or in the list, and closes with it.</summary>
+    static ChallengesPanel ChallengesUI(Transform parent, Action<ChallengesPanel> close, bool infoInList = false)
     {
         var panel = Build.Add<ChallengesPanel>(Build.Go("ChallengesPanel", parent, false), p =>
         {
@@ -80,7 +81,7 @@ static class Scenes
             p.ItemPrefab = Assets.ChallengeItemPrefab;
         });
         Build.Button(panel.transform, "ChallengesClose", () => close(panel));
-        var info = Build.Add<ChallengeInfoPanel>(Build.Go("ChallengeInfoPanel", parent, false));
+        var info = Build.Add<ChallengeInfoPanel>(Build.Go("ChallengeInfoPanel", infoInList ? panel.transform : parent, false));
         info.challengeText = Build.Text(info.transform, "ChallengeText");
         Build.Button(info.transform, "StartChallenge", info.StartChallenge);
         Build.Button(info.transform, "InfoClose", () => info.gameObject.SetActive(false));
@@ -155,7 +156,7 @@ static class Scenes
         var menu = Build.Add<MainMenuGUI>(Build.Go("MainMenuGUI", canvas));
         LevelManager levelManager = null;
         var play = Build.Button(canvas, "Play", () => Global.instance.SetGameModeRegular(), () => levelManager.LoadGame());
-        var themes = Build.Button(canvas, "Themes", () => Global.instance.StartGameWithThemeUI());
+        var themes = Build.Button(canvas, "Themes", () => Global.instance.SetGameModeRegular(), () => Global.instance.StartGameWithThemeUI());
         var challenges = Build.Button(canvas, "Challenges", menu.ShowChallengesUI);
         Build.Add<ButtonTheme>(Build.Go("ButtonTheme", canvas), b =>
         {
@@ -166,7 +167,7 @@ static class Scenes
             b.challengesBG = challenges.image;
             b.challengesIcon = Build.Child<Image>(challenges.transform, "ChallengesIcon");
         });
-        menu.ChallengesPanel = ChallengesUI(canvas, panel => panel.Hide());
+        menu.ChallengesPanel = ChallengesUI(canvas, panel => panel.Hide(), true);
 
         levelManager = Root("LevelManager").AddComponent<LevelManager>();
         Build.Add<ThemeSelector>(Root("ThemeSelector"), t =>
@@ -409,6 +410,9 @@ static class Scenes
         Build.Add<CardRefresh>(refresh, r => r.boxCollider = refreshBox);
         var multiplier = Root("MultiplierSlot").AddComponent<CardMultiplierAlt>();
         multiplier.transform.position = new Vector3(0, 5.5f, 0);
+        multiplier.body = Build.Child<SpriteRenderer>(multiplier.transform, "body");
+        multiplier.score = Build.Child<TextMesh>(multiplier.body.transform, "score");
+        multiplier.Bonus = Build.Child<TextMesh>(multiplier.body.transform, "Bonus");
         var levelSystem = Root("LevelSystem").AddComponent<LevelSystem>();
         levelSystem.Levels = Enumerable.Range(1, 20).Select(i => new LevelData { Level = i, XP = 40 * i * (i + 1) }).ToList();
         levelSystem.LevelColors = Resources.Load<ThemeSettings>("ThemeSettings").GetDefaultTheme().CardColors.ToList();

@@ -3,7 +3,8 @@
  * request as a line in a file under the data folder; it fails with an empty error message when
  * the email is empty, and with a message when the same uuid already asked for the same action.
  * The canvas is the prefab registered in Resources as DalmevanGDPRCanvas; Close destroys it and
- * calls the onClose given to ShowGDPRSettings. Message dialogs are logged.
+ * calls the onClose given to ShowGDPRSettings. A message dialog is logged and closed at once, as
+ * the stand-in's videos are watched at once: its onDialogClose, when one is given, runs then.
  */
 using System;
 using System.IO;
@@ -129,6 +130,7 @@ namespace Dalmevan.Sauce.Internal.GDPR.UI
         public static void ShowMessageDialog(string title, string text, Action onDialogClose, string button)
         {
             Debug.Log("GDPR dialog: " + title + " " + text + " [" + button + "]");
+            onDialogClose?.Invoke();
         }
 
         internal static void Reset()

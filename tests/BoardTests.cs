@@ -49,9 +49,9 @@ public class BoardTests
     }
 
     [Fact]
-    public void A2048ClearsTheColumnRefillsTheDiscardsAndDoublesLaterScores()
+    public void A2048ClearsTheColumnRefillsTheDiscardsAndDoublesLaterScoresUntilUndone()
     {
-        using var game = new Game().Board("4 4", 20, new[] { "1024 512 256 128 64 32 16 8 4", "4" }, s => s.discard = 2).Start();
+        using var game = new Game().Board("4 4", 20, new[] { "1024 512 256 128 64 32 16 8 4", "4" }, s => { s.discard = 2; s.UndoCount = 2; }).Start();
         game.Run("click Play", "drag 0", "wait 3");
         game.CloseAll().Run("wait 2");
         game.CloseAll();
@@ -63,6 +63,11 @@ public class BoardTests
         int before = GameManager.instance.GetScore();
         game.Run("drag 1");
         Assert.Equal(before + 16, GameManager.instance.GetScore());
+
+        game.Run("click Undo", "click Undo");
+        Assert.Equal("1024 512 256 128 64 32 16 8 4", game.Column(0));
+        Assert.Null(game.Shown("score"));
+        Assert.Equal(1, PlayerPrefs.GetInt("Multiplier"));
     }
 
     [Fact]

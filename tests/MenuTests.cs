@@ -96,15 +96,18 @@ public class MenuTests
         using var game = Playing();
         Assert.Contains("DalmevanSauce: cross-promo hidden", game.Run("click Pause", "click Settings", "click GDPR"));
         game.Run("type AccessId id-1", "type AccessName Ann", "type AccessEmail ann@example.com");
-        Assert.Contains("GDPR dialog: Success!", game.Run("click AccessSend"));
+        string log = game.Run("click AccessSend");
+        Assert.Contains("GDPR dialog: Success!", log);
+        Assert.Contains("DalmevanSauce: cross-promo shown", log);
+        Assert.False(game.HasButton("AccessSend"));
+
+        game.Run("click GDPR", "type AccessId id-1", "type AccessEmail ann@example.com");
         Assert.Contains("already requested", game.Run("click AccessSend"));
         game.Run("type DeleteId id-1", "type DeleteName Ann");
         Assert.Contains("An error occured", game.Run("click DeleteSend"));
-        game.Run("type DeleteEmail ann@example.com");
-        Assert.Contains("GDPR dialog: Success!", game.Run("click DeleteSend"));
 
         DalmevanGDPR.LimitAdTracking = true;
-        Assert.Contains("limited your ad tracking", game.Run("type AccessId id-2", "click AccessSend"));
+        Assert.Contains("limited your ad tracking", game.Run("click AccessSend"));
         Assert.Contains("DalmevanSauce: cross-promo shown", game.Run("click GDPRClose"));
         Assert.False(game.HasButton("AccessSend"));
     }

@@ -48,10 +48,11 @@ public class StartTests
     }
 
     [Fact]
-    public void ThemesButtonOpensTheGameWithTheThemesPanel()
+    public void ThemesButtonOpensARegularGameWithTheThemesPanelAfterAChallenge()
     {
-        using var game = Game.Started();
-        game.Run("click Themes");
+        using var game = new Game().Seen().Start();
+        game.Run("click Challenges", "click Challenge 1", "click StartChallenge", "click Pause", "click Home", "click Themes");
+        Assert.Equal("1", game.Shown("cardRefreshCount"));
 
         Assert.Equal("1/4", game.Shown("ThemesUnlocked"));
         var items = game.Screen.Split('\n').Where(l => l.Trim().StartsWith("Theme [")).Select(l => l.Trim()).ToList();

@@ -96,8 +96,10 @@ public class ThemeChallengeTests
         Assert.Equal(new[] { "Challenge [1]", "Challenge [star, 2]" }, Items(game, "Challenge"));
         game.Run("click Challenge 1");
         Assert.Equal("Score 200 points with 12 cards.", game.Shown("ChallengeText"));
+        game.Run("click ChallengesClose");
+        Assert.False(game.HasButton("StartChallenge"));
 
-        game.Run("click ChallengesClose", "click Play", "click Pause", "click Challenges");
+        game.Run("click Play", "click Pause", "click Challenges");
         Assert.Equal("1/2", game.Shown("ChallengesCompleted"));
         Assert.Equal(new[] { "Challenge [1]", "Challenge [star, 2]" }, Items(game, "Challenge"));
     }
