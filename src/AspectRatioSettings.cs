@@ -66,6 +66,6 @@ public class AspectRatioSettings : ScriptableObject {
 				return datum;
 			}
 		}
-		return GetAspectRatioDatum(AspectRatioX.AspectRatio.Aspect9by16);
+		return aspectRatio == AspectRatioX.AspectRatio.Aspect9by16 ? AspectRatioData[0] : GetAspectRatioDatum(AspectRatioX.AspectRatio.Aspect9by16);
 	}
 }

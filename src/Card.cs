@@ -653,8 +653,8 @@ public class Card : MonoBehaviour
 
     public void Translate(Vector3 dir)
     {
-        StartCoroutine(Lerper(transform.position + dir));
         defaultPosition = defaultPosition + dir;
+        StartCoroutine(Lerper(defaultPosition));
     }
 
     IEnumerator Lerper(Vector3 targetPosition)

@@ -55,10 +55,10 @@ public class ChallengeManager : MonoBehaviour
 
         foreach (Challenge c in challenges)
         {
-            if (currentChallenge.IsComplete())
+            if (c == currentChallenge && c.IsComplete())
             {
                 Debug.Log(c.name + "Challenge Completed");
-                newlyCompletedChallenges.Add(currentChallenge.UID);
+                newlyCompletedChallenges.Add(c.UID);
             }
         }
 

@@ -29,6 +29,8 @@ public class ChineseNumbers {
 		if (temp > 0) {
 			numberStr += numbers[temp] + thousand;
 			number %= 1000;
+		} else if (numberStr != string.Empty && number > 0 && !numberStr.EndsWith(numbers[0])) {
+			numberStr += numbers[0];
 		}
 
 		// hundreds
@@ -36,6 +38,8 @@ public class ChineseNumbers {
 		if (temp > 0) {
 			numberStr += numbers[temp] + hundred;
 			number %= 100;
+		} else if (numberStr != string.Empty && number > 0 && !numberStr.EndsWith(numbers[0])) {
+			numberStr += numbers[0];
 		}
 
 		// tens
@@ -43,6 +47,8 @@ public class ChineseNumbers {
 		if (temp > 0) {
 			numberStr += numbers[temp] + ten;
 			number %= 10;
+		} else if (numberStr != string.Empty && number > 0 && !numberStr.EndsWith(numbers[0])) {
+			numberStr += numbers[0];
 		}
 
 		// ones or single digits

@@ -63,17 +63,19 @@ public class DevPanel : MonoBehaviour {
 
     private void OnDisable()
     {
-        float.TryParse(wildCardPercentage.text, out Singleton<LevelSystem>.Instance.WildPercentage);
-        int.TryParse(wildCardScore.text, out Singleton<LevelSystem>.Instance.WildSpawnInPoints);
-        int.TryParse(wildCardLevel.text, out Singleton<LevelSystem>.Instance.WildUnlockLevel);
+        if(!debugMode) { return; }
 
-        float.TryParse(undoCardPercentage.text, out Singleton<LevelSystem>.Instance.UndoPercentage);
-        int.TryParse(undoCardScore.text, out Singleton<LevelSystem>.Instance.UndoSpawnInPoints);
-        int.TryParse(undoCardLevel.text, out Singleton<LevelSystem>.Instance.UndoUnlockLevel);
+        Parse(wildCardPercentage.text, ref Singleton<LevelSystem>.Instance.WildPercentage);
+        Parse(wildCardScore.text, ref Singleton<LevelSystem>.Instance.WildSpawnInPoints);
+        Parse(wildCardLevel.text, ref Singleton<LevelSystem>.Instance.WildUnlockLevel);
 
-        float.TryParse(bombCardPercentage.text, out Singleton<LevelSystem>.Instance.BombyPercentage);
-        int.TryParse(bombCardScore.text, out Singleton<LevelSystem>.Instance.BombySpawnInPoints);
-        int.TryParse(bombCardLevel.text, out Singleton<LevelSystem>.Instance.BombyUnlockLevel);
+        Parse(undoCardPercentage.text, ref Singleton<LevelSystem>.Instance.UndoPercentage);
+        Parse(undoCardScore.text, ref Singleton<LevelSystem>.Instance.UndoSpawnInPoints);
+        Parse(undoCardLevel.text, ref Singleton<LevelSystem>.Instance.UndoUnlockLevel);
+
+        Parse(bombCardPercentage.text, ref Singleton<LevelSystem>.Instance.BombyPercentage);
+        Parse(bombCardScore.text, ref Singleton<LevelSystem>.Instance.BombySpawnInPoints);
+        Parse(bombCardLevel.text, ref Singleton<LevelSystem>.Instance.BombyUnlockLevel);
 
         Singleton<PopupManager>.Instance.EnableLevelUpPopups = EnableLevelupPopup.isOn;
         GameManager.instance.EnablePowerUpPopups = EnablePowerupPopup.isOn;
@@ -93,22 +95,35 @@ public class DevPanel : MonoBehaviour {
             string[] setting = settings.Split(',');
             int counter = 0;
 
-            float.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.WildPercentage);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.WildSpawnInPoints);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.WildUnlockLevel);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.WildPercentage);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.WildSpawnInPoints);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.WildUnlockLevel);
 
-            float.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.UndoPercentage);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.UndoSpawnInPoints);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.UndoUnlockLevel);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.UndoPercentage);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.UndoSpawnInPoints);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.UndoUnlockLevel);
 
-            float.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.BombyPercentage);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.BombySpawnInPoints);
-            int.TryParse(setting[counter++], out Singleton<LevelSystem>.Instance.BombyUnlockLevel);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.BombyPercentage);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.BombySpawnInPoints);
+            Parse(setting[counter++], ref Singleton<LevelSystem>.Instance.BombyUnlockLevel);
 
             Singleton<PopupManager>.Instance.EnableLevelUpPopups = (setting[counter++] == "True") ? true : false;
             GameManager.instance.EnablePowerUpPopups = (setting[counter++] == "True") ? true : false;
             Global.instance.themes.UnlockAllThemes = (setting[counter++] == "True") ? true : false;
         }
+    }
+
+    // A field that doesn't parse leaves its setting as it was.
+    private static void Parse(string text, ref int value)
+    {
+        int parsed;
+        if (int.TryParse(text, out parsed)) { value = parsed; }
+    }
+
+    private static void Parse(string text, ref float value)
+    {
+        float parsed;
+        if (float.TryParse(text, out parsed)) { value = parsed; }
     }
 
     private void SaveSettings()

@@ -115,7 +115,7 @@ public class DiscardButton : MonoBehaviour
             int videoSlots = 0;
             if (limitRewardVideo)
             {
-                videoSlots = rewardAdWatchLimit < count ? rewardAdWatchLimit : count;
+                videoSlots = rewardAdWatchLimit - rewardAdWatched < count ? rewardAdWatchLimit - rewardAdWatched : count;
             }
             else
             {
@@ -204,6 +204,7 @@ public class DiscardButton : MonoBehaviour
         PlayerPrefs.SetInt(rewardAdWatchedID, rewardAdWatched);
         DisplayDiscardSlot(count, false);
         sRIcons[count].sprite = xSprite;
+        box.enabled = true;
     }
 
     private void DebugDalmevanRewardVideo()

@@ -387,7 +387,9 @@ public class GUIMan : MonoBehaviour
 
 		highScore = highScore > newHighScore ? highScore : newHighScore;
 		
-		currentScore = (int) Mathf.Lerp(currentScore, targetScore, Time.deltaTime * scoreSmoothDamp);
+		// A step that truncates to nothing still moves one point, so the score reaches its target.
+		int step = (int) Mathf.Lerp(0, targetScore - currentScore, Time.deltaTime * scoreSmoothDamp);
+		currentScore += step != 0 ? step : System.Math.Sign(targetScore - currentScore);
 		if (Mathf.Abs(targetScore - currentScore) < 2)
 		{
 			updateScore = false;

@@ -937,7 +937,7 @@ public class GameManager : MonoBehaviour {
                 value = i + 1;
         }
 
-        GameObject obj = Instantiate(cardPrefab, slots[UnityEngine.Random.Range(0, slots.Length - 1)].position, Quaternion.identity);
+        GameObject obj = Instantiate(cardPrefab, slots[UnityEngine.Random.Range(0, slots.Length)].position, Quaternion.identity);
 
         Card tempCard = obj.GetComponent<Card>();
         tempCard.SetValue(value);

@@ -50,7 +50,7 @@ public class HandleTextFile {
 	{
 		if (Application.isEditor)
 		{
-			return "file://" + Application.persistentDataPath + "/";
+			return Application.persistentDataPath + "/";
 		}
 		
 		if (Application.platform == RuntimePlatform.WebGLPlayer)
@@ -63,7 +63,7 @@ public class HandleTextFile {
 		}
 		else // For standalone player.
 		{
-			return "file://" + Application.persistentDataPath + "/";
+			return Application.persistentDataPath + "/";
 		}
 
 	}

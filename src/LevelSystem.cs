@@ -125,7 +125,7 @@ public class LevelSystem : Singleton<LevelSystem> {
                 }
 
                 if( currentChallenge.enableDiamondCard ){
-                    DiamondSpawnInPoints = currentChallenge.bombSpawnScore;
+                    DiamondSpawnInPoints = currentChallenge.diamondSpawnScore;
                     DiamondPercentage = currentChallenge.diamondSpawnProbability;
                     DiamondUnlockLevel = 1;
                 }
@@ -317,8 +317,9 @@ public class LevelSystem : Singleton<LevelSystem> {
             }
         }
 
-        if( Global.UseAB(PlayerCohorts.InGameCurrency) || 
-            Global.UseAB(PlayerCohorts.ChallengesAndRewards) ){
+        if( (isChallengeMode == false || currentChallenge.enableDiamondCard) &&
+            (Global.UseAB(PlayerCohorts.InGameCurrency) || 
+            Global.UseAB(PlayerCohorts.ChallengesAndRewards)) ){
         
             if( CurrentLevel >= DiamondUnlockLevel && diamondPoints >= DiamondSpawnInPoints * multiplier && UnityEngine.Random.value <= DiamondPercentage/100f ){
                 diamondPoints = 0;
@@ -370,6 +371,10 @@ public class LevelSystem : Singleton<LevelSystem> {
                 break;
             case CardType.Bomby:
                 message = "LevelUpBomby";
+                returnStr = message.ToString();
+                break;
+            case CardType.Diamond:
+                message = "LevelUpDiamond";
                 returnStr = message.ToString();
                 break;
             default:

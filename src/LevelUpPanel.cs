@@ -83,6 +83,7 @@ public class LevelUpPanel : Popup
 			case CardType.Rocky:
 				PowerUpIcon.sprite = LevelSystem.Instance.RockyIcon;
 				PowerUpText.text = "ROCKY";
+				localize.SetTerm("LevelUpGeneral");
 				break; 
 			case CardType.Bomby:
 				PowerUpIcon.sprite = LevelSystem.Instance.BombyIcon;

@@ -48,6 +48,7 @@ public class PopupManager : Singleton<PopupManager>
 		LevelUpPanel.Type = PopupType.LevelUp;
 		PowerUpPanel.Type = PopupType.PowerUP;
 		ThemeUnlockPanel.Type = PopupType.ThemeUnlock;
+		ChallengePopupPanel.Type = PopupType.Challenge;
 
 		GUIMan.OnPause += OnPause;
 	}
@@ -172,7 +173,7 @@ public class PopupManager : Singleton<PopupManager>
 			if(PendingPopups.Count > 0)
 			{
 				// Popups are picked by type, not arrival order: level-up, then theme unlock, then
-				// power-up, then tutorial. For example, a queue of [PowerUp, LevelUp] shows
+				// power-up, then tutorial, then challenge. For example, a queue of [PowerUp, LevelUp] shows
 				// LevelUp first.
 				if(PendingPopups.Find((p)=>p.Type == PopupType.LevelUp) != null)
 				{
@@ -193,6 +194,10 @@ public class PopupManager : Singleton<PopupManager>
 				else if(PendingPopups.Find((p)=>p.Type == PopupType.InteractiveTutorial) != null)
 				{
 					InteractiveTutorialPanel.Show();
+				}
+				else if(PendingPopups.Find((p)=>p.Type == PopupType.Challenge) != null)
+				{
+					ChallengePopupPanel.Show();
 				}
 			}
 			else

@@ -9,4 +9,5 @@ public enum PopupType
     PowerUP = 2,
     ThemeUnlock = 3,
     InteractiveTutorial = 4,
+    Challenge = 5,
 }

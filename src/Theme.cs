@@ -138,13 +138,13 @@ public class Theme
         for (int i = 0; i < CardColors.Count;i++)
         {
             Color c = CardColors[i];
-            tempCardColors.Add(new Color(c.r, c.g, c.b));
+            tempCardColors.Add(new Color(c.r, c.g, c.b, c.a));
         }
 
         clone.CardColors = tempCardColors;
         if (deepCopy)
         {
-            clone.CardSprites = new Sprite[Global.cardsInDeck];
+            clone.CardSprites = (Sprite[])CardSprites.Clone();
         }
 
 

@@ -139,10 +139,10 @@ public class ThemeSelector : MonoBehaviour {
             UpdateCard(item);
 		}
         
-        SetFont(textBG, theme);
-        SetFont(textMeshBG, theme);
-        SetFont(textMeshProBG, theme);
-        SetFont(textMeshProUBG, theme);
+        SetFont(textBG, currentTheme);
+        SetFont(textMeshBG, currentTheme);
+        SetFont(textMeshProBG, currentTheme);
+        SetFont(textMeshProUBG, currentTheme);
         SetColor(textBG.ToArray(), tPrimaryColor);
         SetColor(imageBG.ToArray(), tPrimaryColor);
         SetColor(spriteRenderBG, tPrimaryColor);
@@ -150,10 +150,10 @@ public class ThemeSelector : MonoBehaviour {
         SetColor(textMeshProBG, tPrimaryColor);
         SetColor(textMeshProUBG, tPrimaryColor);
 
-        SetFont(textFG, theme);
-        SetFont(textMeshFG, theme);
-        SetFont(textMeshProFG, theme);
-        SetFont(textMeshProUFG, theme);
+        SetFont(textFG, currentTheme);
+        SetFont(textMeshFG, currentTheme);
+        SetFont(textMeshProFG, currentTheme);
+        SetFont(textMeshProUFG, currentTheme);
         SetColor(textFG.ToArray(), tSecondaryColor);
         SetColor(imageFG.ToArray(), tSecondaryColor);
         SetColor(spriteRenderFG, tSecondaryColor);
@@ -337,7 +337,7 @@ public class ThemeSelector : MonoBehaviour {
         clone.RockyIcon = clone.RockyIcon != null ? clone.RockyIcon : defaultTheme.RockyIcon;
         clone.BombyIcon = clone.BombyIcon != null ? clone.BombyIcon : defaultTheme.BombyIcon;
         clone.BombExplosion = clone.BombExplosion != null ? clone.BombExplosion : defaultTheme.BombExplosion;
-        clone.CardExplosion = clone.CardExplosion != null ? clone.CardExplosion : defaultTheme.BombExplosion;
+        clone.CardExplosion = clone.CardExplosion != null ? clone.CardExplosion : defaultTheme.CardExplosion;
         clone.WildCardExplosion = clone.WildCardExplosion != null ? clone.WildCardExplosion : defaultTheme.WildCardExplosion;
         clone.ThemeUnlockVFX = clone.ThemeUnlockVFX != null ? clone.ThemeUnlockVFX : defaultTheme.ThemeUnlockVFX;
 

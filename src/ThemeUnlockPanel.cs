@@ -79,7 +79,7 @@ public class ThemeUnlockPanel : Popup
 	{
 		if(currentTheme != null)
 		{
-			if(currentTheme.UnlockRequirement.requirement != Theme.UnlockType.none || currentTheme.UnlockRequirement.requirement != Theme.UnlockType.buy)
+			if(currentTheme.UnlockRequirement.requirement != Theme.UnlockType.none && currentTheme.UnlockRequirement.requirement != Theme.UnlockType.buy)
 			{
 				if(string.IsNullOrEmpty(Localize.MainTranslation))
 				{

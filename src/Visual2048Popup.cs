@@ -31,7 +31,7 @@ public class Visual2048Popup : Popup
     public override void Close()
     {
         // The count is read before base.Close lowers it, so it still includes this pop-up.
-        if (PopupManager.instance.ModalCount <= 0) targetSlot.Clear();
+        if (PopupManager.instance.ModalCount <= 1) targetSlot.Clear();
         
         base.Close();
     }

@@ -14,7 +14,10 @@ public class BoardTests
     public void APlacedCardGoesOnTopAndOneDroppedElsewhereGoesBack()
     {
         using var game = new Game().Board("2 4", 1, "8").Start();
-        game.Run("click Play", "drag 0");
+        game.Run("click Play");
+        var deck = Object.FindObjectOfType<Deck>();
+        Assert.Equal(deck.transform.position + deck.pushDir, Object.FindObjectsOfType<Card>().Single(c => c.TrueValue() == 2).GetDefaultPosition());
+        game.Run("drag 0");
 
         Assert.Equal("8 2", game.Column(0));
         Assert.Matches(@"^playable 4, next \d+$", game.Shown("deck"));
@@ -42,10 +45,12 @@ public class BoardTests
     public void AChainStopsAtTheFirstCardThatDiffers()
     {
         using var game = new Game().Board("2 4", 1, "16 4 2").Start();
-        game.Run("click Play", "drag 0");
+        game.Run("click Play");
+        GameManager.instance.GUIMan.scoreSmoothDamp = 1f;
+        game.Run("drag 0");
 
         Assert.Equal("16 8", game.Column(0));
-        Assert.Equal(20, Levels.XPCount);
+        Assert.Equal((20, "20"), (Levels.XPCount, game.Shown("Score")));
     }
 
     [Fact]
@@ -73,7 +78,7 @@ public class BoardTests
     [Fact]
     public void DiscardUsesASlotUntilAllAreUsedAndAVideoGivesOneBack()
     {
-        using var game = new Game().Board("2 4", 2).Start();
+        using var game = new Game().Board("2 4", 4).Start();
         game.Run("click Play", "drag discard");
         Assert.Equal("1 of 3", game.Shown("discards used"));
 
@@ -84,6 +89,10 @@ public class BoardTests
 
         game.Run("tap Discard");
         Assert.Equal("2 of 3", game.Shown("discards used"));
+
+        Object.FindObjectOfType<DiscardButton>().clickable = true;
+        game.Run("tap Discard", "tap Discard");
+        Assert.Equal("3 of 3", game.Shown("discards used"));
     }
 
     [Fact]

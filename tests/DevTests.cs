@@ -24,14 +24,14 @@ public class DevTests
         using var game = Dev();
         Assert.Equal(("35", "60", "3"), (game.Shown("wildCardPercentageText"), game.Shown("wildCardScoreText"), game.Shown("wildCardLevelText")));
         Assert.Contains("EnableAllThemes [off]", game.Screen);
-        game.Run("type wildCardPercentage 90", "type bombCardLevel 6", "type undoCardScore 12", "click EnableAllThemes", "click EnableLevelupPopup", "click DevClose");
+        game.Run("type wildCardPercentage 90", "type bombCardLevel 6", "type undoCardScore 12", "type wildCardScore 6O", "click EnableAllThemes", "click EnableLevelupPopup", "click DevClose");
 
         var levels = Singleton<LevelSystem>.Instance;
-        Assert.Equal((90f, 6, 12), (levels.WildPercentage, levels.BombyUnlockLevel, levels.UndoSpawnInPoints));
+        Assert.Equal((90f, 6, 12, 60), (levels.WildPercentage, levels.BombyUnlockLevel, levels.UndoSpawnInPoints, levels.WildSpawnInPoints));
         Assert.Equal((true, false), (Global.instance.themes.UnlockAllThemes, Singleton<PopupManager>.Instance.EnableLevelUpPopups));
 
         game.Start(dev: true).Run("click Play", "click Dev");
-        Assert.Equal(("90", "6", "12"), (game.Shown("wildCardPercentageText"), game.Shown("bombCardLevelText"), game.Shown("undoCardScoreText")));
+        Assert.Equal(("90", "6", "12", "60"), (game.Shown("wildCardPercentageText"), game.Shown("bombCardLevelText"), game.Shown("undoCardScoreText"), game.Shown("wildCardScoreText")));
         Assert.Contains("EnableAllThemes [on]", game.Screen);
     }
 
@@ -99,7 +99,7 @@ public class DevTests
         using var game = new Game();
         new GameObject("Test").AddComponent<ChineseTest>().Number = 2048;
         Engine.Frame(Host.FrameTime, null, new[] { KeyCode.C });
-        Assert.Contains("2048 in Chinese is 二千四十八", Engine.Log);
+        Assert.Contains("2048 in Chinese is 二千零四十八", Engine.Log);
     }
 
     [Fact]

@@ -78,7 +78,8 @@ public class RulesTests
     [Theory]
     [InlineData(7, "七")]
     [InlineData(10, "一十")]
-    [InlineData(2048, "二千四十八")]
+    [InlineData(2048, "二千零四十八")]
+    [InlineData(10005, "一万零五")]
     [InlineData(130000, "一十三万")]
     public void ChineseNumbersSpellOut(int number, string chinese)
     {
@@ -99,6 +100,15 @@ public class RulesTests
     public void AspectRatioBands(float ratio, AspectRatioX.AspectRatio band)
     {
         Assert.Equal(band, AspectRatioX.GetAspectRatio(ratio));
+    }
+
+    [Fact]
+    public void AspectSettingsWithoutTheRatioNorNineBySixteenTakeTheirFirstEntry()
+    {
+        var settings = ScriptableObject.CreateInstance<AspectRatioSettings>();
+        var only = new AspectRatioSettings.AspectDatum { aspectRatio = AspectRatioX.AspectRatio.Aspect9by19_5, cameraSize = 8.2f };
+        settings.AspectRatioData = new List<AspectRatioSettings.AspectDatum> { only };
+        Assert.Equal(only, settings.GetAspectRatioDatum(AspectRatioX.AspectRatio.Aspect4by3));
     }
 
     [Fact]

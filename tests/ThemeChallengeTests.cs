@@ -27,6 +27,7 @@ public class ThemeChallengeTests
         Assert.Equal("theme-solitaire", Global.instance.themes.GetCurrentTheme().UID);
         Assert.Equal(primary, Camera.main.backgroundColor);
         Assert.Equal(secondary, GameManager.instance.GUIMan.scoreText[0].color);
+        Assert.Equal("Card font", GameManager.instance.GUIMan.scoreText[0].font.name);
         Assert.Equal(primary, Object.FindObjectsOfType<ThemePanelItem>()[0].GetComponent<Image>().color);
         Assert.Equal(secondary, GameObject.FindGameObjectWithTag("BannerBackground").transform.GetChild(0).GetComponent<Image>().color);
         Assert.Equal(secondary, Singleton<LevelSystem>.Instance.LevelPanel.ProgressBackground.color);
@@ -134,6 +135,25 @@ public class ThemeChallengeTests
         Assert.Equal(before, int.Parse(game.Shown("Timer")));
         game.Run("click Resume", "wait 5");
         Assert.InRange(int.Parse(game.Shown("Timer")), before - 7, before - 5);
+    }
+
+    [Fact]
+    public void AChallengeThatEndsBehindTheTutorialShowsWhenItCloses()
+    {
+        using var game = new Game();
+        game.Start().Run("click Challenges", "click Challenge 2", "click StartChallenge", "wait 31", "click TutorialClose");
+        Assert.Equal("CHALLENGE FAILED", game.Shown("Failed"));
+    }
+
+    [Fact]
+    public void AChallengeWithDiamondCardsTakesItsOwnDiamondScore()
+    {
+        using var game = new Game().Seen();
+        game.Start();
+        Assets.ScoreChallenge.enablePowerups = Assets.ScoreChallenge.enableDiamondCard = true;
+        (Assets.ScoreChallenge.bombSpawnScore, Assets.ScoreChallenge.diamondSpawnScore) = (50, 300);
+        game.Run("click Challenges", "click Challenge 1", "click StartChallenge");
+        Assert.Equal((300, 1), (Singleton<LevelSystem>.Instance.DiamondSpawnInPoints, Singleton<LevelSystem>.Instance.DiamondUnlockLevel));
     }
 
     [Fact]
