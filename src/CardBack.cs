@@ -59,8 +59,7 @@ public class CardBack : MonoBehaviour
 
 		bool mergeOnguiWithVisual = GameManager.instance.VFX2048MergeWithScore;
 
-		GameObject explosion = theme.CardExplosion;
-		GameObject post = Instantiate (explosion, transform.position, Quaternion.identity);
+		GameObject post = Instantiate (theme.CardExplosion, transform.position, Quaternion.identity);
 		post.GetComponent<Explosion> ().Explode (explodeCol, mergeOnguiWithVisual);
 
 		if (!mergeOnguiWithVisual)

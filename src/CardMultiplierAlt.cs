@@ -78,10 +78,9 @@ public class CardMultiplierAlt : MonoBehaviour
 		if (multiplier > 1) {
             body.gameObject.SetActive(true);
 
-			string temp = "x"+multiplier;
 			body.color = LevelSystem.Instance.GetCurrentLevelColor ();
 
-			score.text = temp;
+			score.text = "x"+multiplier;
 		} else {
 			body.gameObject.SetActive (false);
 		}

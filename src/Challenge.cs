@@ -107,8 +107,7 @@ public class Challenge : ScriptableObject
 
     public int GetNextSpawnCard()
     {
-        int output = 1;
-        output = spawnCardList[spawnListCount++];
+        int output = spawnCardList[spawnListCount++];
 
         cardsSpawned++;
         if (spawnListCount >= spawnCardList.Count)

@@ -219,15 +219,8 @@ public class DiscardButton : MonoBehaviour
         }
         if (!CanWatchAdVideo())
         {
-            Debug.Log(string.Concat(new object[]
-            {
-                "RewardVideoIssue : Reward video limit reached for level ",
-                GameManager.instance.lvlSys.CurrentLevel,
-                ". Current Limit : ",
-                rewardAdWatchLimit,
-                ", Videos Watched : ",
-                rewardAdWatched
-            }));
+            Debug.Log("RewardVideoIssue : Reward video limit reached for level " + GameManager.instance.lvlSys.CurrentLevel
+                + ". Current Limit : " + rewardAdWatchLimit + ", Videos Watched : " + rewardAdWatched);
         }
     }
 

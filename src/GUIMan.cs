@@ -286,8 +286,7 @@ public class GUIMan : MonoBehaviour
 	public void DisplayLoseMenu()
 	{
 		localize = levelText.GetComponent<Localize>();
-		var x = JsonUtility.FromJson<Color>(PlayerPrefs.GetString("LevelColor"));
-		levelBG.color = x;
+		levelBG.color = JsonUtility.FromJson<Color>(PlayerPrefs.GetString("LevelColor"));
 		 levelBG.gameObject.SetActive(true);
 		menuPanel.gameObject.SetActive(true);
 		DisplayCrossPromo (true);

@@ -53,7 +53,6 @@ public class LevelPanel : MonoBehaviour
 
     IEnumerator LerpProgress(float val)
     {
-        float temp = 0;
         while (Progress.value < val - .05f)
         {
             yield return null;

@@ -160,8 +160,6 @@ public class LevelSystem : Singleton<LevelSystem> {
     }
 
     public void UpdateTheme(Theme theme) {
-        List<Color> temp = theme.CardColors;
-
         for (int i = 0; i < LevelColors.Count; i++) {
             LevelColors[i] = theme.CardColors[i];
         }
@@ -249,7 +247,6 @@ public class LevelSystem : Singleton<LevelSystem> {
     }
 
     void AddPointsTowardsPowerUps(int points) {
-        LevelData data = Levels.Find((LevelData l) => { return l.Level == CurrentLevel; });
         if ( CurrentLevel >= UndoUnlockLevel)
             undoPoints += points;
         if( CurrentLevel >= WildUnlockLevel )
@@ -267,7 +264,7 @@ public class LevelSystem : Singleton<LevelSystem> {
     }
 
     public void ShowLevelUpPanel(CardType type){
-        bool interstitialNeeded = (interstitialNeeded = currentLevelTimer >= levelUpAdTimer);
+        bool interstitialNeeded = currentLevelTimer >= levelUpAdTimer;
         currentLevelTimer = 0;
         PopupManager.Instance.ShowLevelUpPanel(type, interstitialNeeded);
     }

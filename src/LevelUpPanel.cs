@@ -141,7 +141,7 @@ public class LevelUpPanel : Popup
 	{
 		if(ExplosionPrefab != null)
 		{
-			GameObject explosion = GameObject.Instantiate(ExplosionPrefab);
+			Instantiate(ExplosionPrefab);
 		}
 	}
 }

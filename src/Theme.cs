@@ -154,7 +154,6 @@ public class Theme
     public bool IsLocked()
     {    
         int currentValueRequirement = UnlockRequirement.value;
-        int price = UnlockRequirement.price;
 
         int currentValue;
 
