@@ -106,8 +106,8 @@ public class ChallengeManager : MonoBehaviour
             case Challenge.ChallengeType.score:
                 if (_score > 0)
                 {
-                    float value = (float)_score;
-                    float goal = (float)currentChallenge.challengeRequirement;
+                    float value = _score;
+                    float goal = currentChallenge.challengeRequirement;
                     return value / goal;
                 }
                 else
@@ -116,8 +116,8 @@ public class ChallengeManager : MonoBehaviour
             case Challenge.ChallengeType.time:
                 if (_score > 0)
                 {
-                    float value = (float)_score;
-                    float goal = (float)currentChallenge.challengeRequirement;
+                    float value = _score;
+                    float goal = currentChallenge.challengeRequirement;
                     return value / goal;
                 }
                 else

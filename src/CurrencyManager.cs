@@ -119,7 +119,7 @@ public class CurrencyManager : MonoBehaviour {
     #region Diamonds
     public void DiamondsVFX(GameObject diamondObj, int diamondAmount, Vector3 spawnPos, Transform transScore, bool isUI)
     {
-        float diamondChunk = (float)diamondAmount / m_diamondChunkDivision;
+        float diamondChunk = diamondAmount / m_diamondChunkDivision;
         float delay = m_diamondDelay;
 
         m_gameDiamondIcon.GetComponent<Animator>().SetBool("CollectingDiamonds", true);

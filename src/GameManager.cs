@@ -897,7 +897,7 @@ public class GameManager : MonoBehaviour {
                 {
                     hCCounter++;
 
-                    float overrideVal = -1;
+                    int overrideVal = -1;
 
                     if (hCCounter >= highCardsTrigger)
                     {
@@ -914,7 +914,7 @@ public class GameManager : MonoBehaviour {
                         }
                     }
 
-                    SpawnCard(i, (int)overrideVal);
+                    SpawnCard(i, overrideVal);
                 }
                 else
                 {

@@ -273,7 +273,7 @@ public class LevelSystem : Singleton<LevelSystem> {
         float progress = 0;
 
         if (XPCount > 0)
-            progress = (float)XPCount / (float)GetNextLevelXP();
+            progress = (float)XPCount / GetNextLevelXP();
 
         if( Global.IsGameModeRegular ){
             LevelPanel.SetProgress(progress);

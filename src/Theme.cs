@@ -133,7 +133,7 @@ public class Theme
 
     public Theme Clone(bool deepCopy)
     {
-        var clone = (Theme)base.MemberwiseClone();
+        var clone = (Theme)MemberwiseClone();
         var tempCardColors = new List<Color>();
         for (int i = 0; i < CardColors.Count;i++)
         {
