@@ -45,7 +45,7 @@ public class Deck : MonoBehaviour {
 	}
 
 	public void Reset(){
-		body.transform.localScale = new Vector3 (1, 1, 1);
+		body.transform.localScale = Vector3.one;
 
 		if(cards.Count < limit){
 			PushCard (cards [0]);

@@ -125,7 +125,7 @@ public class GameManager : MonoBehaviour {
 
     public Action           onGameReset;
 
-    private Vector2         score = new Vector2(0, 0);
+    private Vector2         score = Vector2.zero;
 
     [Header("Game Over Controls")]
     [Tooltip("The range to use when determining the random time between cards exploding")]
@@ -162,7 +162,7 @@ public class GameManager : MonoBehaviour {
     public int              spawnEqual = -1;
 
     //The chances of spawning for each value of card, as they go up the next spawn must be higher
-    public int[] spawnChances = new int[11];
+    public int[] spawnChances = new int[Global.cardsInDeck];
 
     [Tooltip("How many cards need to spawn before a high card spawn triggers")]
     public int highCardsTrigger = 4;
@@ -402,8 +402,8 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     public void InitializeVariable(int XPCount, int level, int undoCount , int multiplier)
     {
-        score = new Vector2(0, 0);
-        targetScore = new Vector3(0, 0, 0);
+        score = Vector2.zero;
+        targetScore = Vector3.zero;
 
         hCCounter = 0;
         Singleton<LevelSystem>.Instance.XPCount = XPCount;

@@ -60,8 +60,7 @@ public class LevelUpPanel : Popup
 		// Every call first makes the icon opaque, so a hidden icon left by an earlier Normal
 		// level-up doesn't carry over.
 		Color none = new Color(1, 1, 1, 0); 
-		Color sheen = new Color(1, 1, 1, 1);
-        PowerUpIcon.color = sheen;
+        PowerUpIcon.color = Color.white;
 
         switch(type)
 		{
