@@ -80,8 +80,8 @@ public class ChallengesPanel : MonoBehaviour
         var top = padding.top;
         var bottom = padding.bottom;
         var spacing = GridLayoutGroup.spacing.y;
-        var perRow = ChallengeUIItems.Count / 3;
-        var rows = ChallengeUIItems.Count % 3 == 0 ? perRow : perRow + 1;
+        var fullRows = ChallengeUIItems.Count / 3;
+        var rows = ChallengeUIItems.Count % 3 == 0 ? fullRows : fullRows + 1;
         var total = top + bottom + (rows - 1) * spacing + rows * GridLayoutGroup.cellSize.y;
 
         GridLayoutGroup.enabled = false;

@@ -575,7 +575,7 @@ public class GameManager : MonoBehaviour {
                 Collider2D[] hits = new Collider2D[9];
                 int hitCount = targetShape.transform.GetComponent<BoxCollider2D>().OverlapCollider(targetScript.collideLayers, hits);
                 int hitCardCount = 0;
-                bool hitWild = false;
+                bool canMerge = false;
                 if (hits[0] != null)
                 {
                     if (hits[0].gameObject.layer == 8)
@@ -586,7 +586,7 @@ public class GameManager : MonoBehaviour {
                             hitCardCount = tempCard.Index;
                             if (tempCard.value == targetScript.value || targetScript.Type == CardType.Wild)
                             {
-                                hitWild = true;
+                                canMerge = true;
                             }
                         }
 
@@ -594,13 +594,13 @@ public class GameManager : MonoBehaviour {
                     else
                     {
                         hitCardCount = MaxColumnSize;
-                        hitWild = false;
+                        canMerge = false;
                     }
                 }
                 else
                 {
                     hitCardCount = MaxColumnSize;
-                    hitWild = false;
+                    canMerge = false;
                 }
 
                 bool lockStatus = true;
@@ -624,7 +624,7 @@ public class GameManager : MonoBehaviour {
                 if (lockStatus && hitCount > 0 && hitStatus)
                 {
                     #region Normal Check
-                    if (hitCardCount < MaxColumnSize || hitWild)
+                    if (hitCardCount < MaxColumnSize || canMerge)
                     {
                         Card tempCard = hits[0].GetComponent<Card>();
                         if (hits[0].tag == "Discard")
@@ -1321,7 +1321,7 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     void SecondChanceReset()
     {
-        Card[] secondTime = new Card[secondChanceDestroyNo * slots.Length];
+        Card[] removedCards = new Card[secondChanceDestroyNo * slots.Length];
         int cardCount = 0;
 
         for (int i = 0; i < slots.Length; i++)
@@ -1330,7 +1330,7 @@ public class GameManager : MonoBehaviour {
             {
                 Card tempCard = slots[i].GetComponent<Card>();
                 slots[i] = tempCard.cardAbove.transform;
-                secondTime[cardCount++] = tempCard;
+                removedCards[cardCount++] = tempCard;
 
                 tempCard.DeactivateBox();
                 tempCard.ReactivateAboveBox();
@@ -1343,7 +1343,7 @@ public class GameManager : MonoBehaviour {
         onGameReset();
 
 
-        StartCoroutine(DestroyCards(secondTime));
+        StartCoroutine(DestroyCards(removedCards));
     }
     IEnumerator DestroyCards(Card[] cards)
     {

@@ -55,9 +55,9 @@ public class ThemesPanel : MonoBehaviour
         int top = GridLayoutGroup.padding.top;
         int bottom = GridLayoutGroup.padding.bottom;
         float vertTotalSpacing = GridLayoutGroup.spacing.y;
-        int nameCount = ThemeItems.Count;
-        int numOfRows = nameCount/3;
-        numOfRows = (nameCount % 3 == 0 ? numOfRows : numOfRows + 1);
+        int itemCount = ThemeItems.Count;
+        int numOfRows = itemCount/3;
+        numOfRows = (itemCount % 3 == 0 ? numOfRows : numOfRows + 1);
         float height = top + bottom + (numOfRows -1) * vertTotalSpacing + numOfRows * GridLayoutGroup.cellSize.y;
         GridLayoutGroup.enabled = false;
         Content.sizeDelta = new Vector2(Content.sizeDelta.x, height);

@@ -81,11 +81,11 @@ public class UndoButton : MonoBehaviour {
             undoButton.image.color = activeBG;
             return;
         }
-        bool flag = Global.DalmevanAdAvailable;     
-        undoIcon.gameObject.SetActive(!flag);
-        videoIcon.gameObject.SetActive(flag);
-        undoButton.interactable = flag;
-        undoButton.image.color = ( flag ) ? AdIconBG : inactiveBG;               
+        bool canWatchAdVideo = Global.DalmevanAdAvailable;     
+        undoIcon.gameObject.SetActive(!canWatchAdVideo);
+        videoIcon.gameObject.SetActive(canWatchAdVideo);
+        undoButton.interactable = canWatchAdVideo;
+        undoButton.image.color = ( canWatchAdVideo ) ? AdIconBG : inactiveBG;               
     }
 
     public void UseUndo() {

@@ -23,7 +23,7 @@ namespace Gameplay
         [Inject] private GameMechanicsSettings _gameMechanicsSettings;
         [Inject] private CardFilter cardFilter;
 
-        private readonly Collection<IIntroTutorialPresenter> factory = new Collection<IIntroTutorialPresenter>();
+        private readonly Collection<IIntroTutorialPresenter> queue = new Collection<IIntroTutorialPresenter>();
 
         private void Start()
         {
@@ -34,7 +34,7 @@ namespace Gameplay
             InvokeRepeating(nameof(ShowTutorial), _gameMechanicsSettings.delayTurorial, _gameMechanicsSettings.timingTutorial);
         }
 
-        public void Enqueue(IIntroTutorialPresenter tutorial) => factory.Enqueue(tutorial);
+        public void Enqueue(IIntroTutorialPresenter tutorial) => queue.Enqueue(tutorial);
 
         private void ShowTutorial()
         {
@@ -43,13 +43,13 @@ namespace Gameplay
             
             // Runs on every tick, even with an empty queue, so cards added later are unlocked too.
             EnableAllCards();
-            var t = factory.First;
+            var t = queue.First;
             if (t == null) return;
             
             // An inactive tutorial leaves the queue the first time it is activated; one that is
             // already active stays at the front and is simply set active again.
             if(!t.Active)
-                factory.Dequeue();
+                queue.Dequeue();
 
             t.Active = true;
         }
